@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
-using AppServerClient;
 using Xunit;
 
 namespace AppServerClient.Tests
