@@ -86,7 +86,7 @@ namespace AppServerClient.Tests
         [Fact]
         public void ProgramLogin_ReturnsTheLoggedInUser()
         {
-            Assert.Equal(0, proxy.ProgramLogin(new object[] { "ana", "secret" }, out dataOut, out error));
+            Login();
             Assert.Equal(new object[] { "ana" }, (object[])dataOut);
         }
 
