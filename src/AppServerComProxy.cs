@@ -68,13 +68,15 @@ namespace AppServerClient
 
         /// <summary>
         /// Stores the two values before building the channel, so a later reconnect reaches the same
-        /// server.
+        /// server. The previous channel is aborted, which ends its server session.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA; 
             g_valueB = valueB;
             KactusDiscovery.ServiceWrapper<AppServerClient.ServiceReference.IAppServerService> proxyHost = new KactusDiscovery.ServiceWrapper<AppServerClient.ServiceReference.IAppServerService>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = proxyHost.Channel;
         }
 
@@ -90,7 +92,8 @@ namespace AppServerClient
         /// FaultException derives from CommunicationException, so moving it down would turn
         /// server-side errors into reconnects and resends. TimeoutException does not derive from
         /// CommunicationException and needs its own catch. This method reconnects and retries
-        /// exactly once. An exception thrown inside a catch block is not handled by the catches
+        /// exactly once after a communication failure. A timeout is reported with Message and not
+        /// resent, because the server may already have applied the delta. An exception thrown inside a catch block is not handled by the catches
         /// that follow it, so a failed retry reaches the COM caller unconverted.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -120,12 +123,7 @@ namespace AppServerClient
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object rs = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (rs == null)
-                    return DBNull.Value;
-                else
-                    return rs;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -554,8 +552,9 @@ namespace AppServerClient
         }
 
         /// <summary>
-        /// Reconnects and retries once on communication failures and timeouts. The input is cast
-        /// again in each catch because the variable from the try block is out of scope there. A
+        /// Reconnects and retries once on communication failures. A timeout is reported with Message
+        /// and not resent, because the server may already have run the statement. The input is cast
+        /// again in the catch because the variable from the try block is out of scope there. A
         /// failure during the retry is not converted to a COMException.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
@@ -583,12 +582,7 @@ namespace AppServerClient
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] objectCODEpDataIN = (object[])pDataIN;
-                object[] objectCODEpDataOUT;
-                int err = com.EjecutarSQL(objectCODEpDataIN, out objectCODEpDataOUT, out pStError);
-                pDataOUT = objectCODEpDataOUT;
-                return err;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

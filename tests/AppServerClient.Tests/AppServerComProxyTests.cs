@@ -199,11 +199,21 @@ namespace AppServerClient.Tests
             Apply("Reconnect", "row 1");
             Restart();
             Assert.Equal("row 1", Records("Reconnect"));
+        }
+
+        /// <summary>
+        /// Under Mono a lost session shows as a timeout, which a write may have been applied before.
+        /// </summary>
+        [Fact]
+        public void LostSession_TimedOutWritesAreReportedNotResent()
+        {
+            Login();
             Restart();
-            Assert.Same(DBNull.Value, Apply("Reconnect", "row 2"));
+            Assert.Contains(Inactivity, Assert.Throws<COMException>(() => Apply("Once", "row 1")).Message);
+            proxy.Set_Appserver("localhost", port.ToString());
+            Login();
             Restart();
-            Assert.Equal(0, proxy.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error));
-            Assert.Equal(new object[] { "select 2" }, (object[])dataOut);
+            Assert.Contains(Inactivity, Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "insert 1" }, out dataOut, out error)).Message);
         }
 
         [Fact]
