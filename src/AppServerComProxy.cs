@@ -93,8 +93,9 @@ namespace AppServerClient
         /// server-side errors into reconnects and resends. TimeoutException does not derive from
         /// CommunicationException and needs its own catch. This method reconnects and retries
         /// exactly once after a communication failure. A timeout is reported with Message and not
-        /// resent, because the server may already have applied the delta. An exception thrown inside a catch block is not handled by the catches
-        /// that follow it, so a failed retry reaches the COM caller unconverted.
+        /// resent, because the server may already have applied the delta. An exception thrown inside
+        /// a catch block is not handled by the catches that follow it, so a failed retry reaches the
+        /// COM caller unconverted.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {

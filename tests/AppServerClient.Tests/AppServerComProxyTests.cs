@@ -202,7 +202,7 @@ namespace AppServerClient.Tests
         }
 
         /// <summary>
-        /// Under Mono a lost session shows as a timeout, which a write may have been applied before.
+        /// Under Mono a lost session shows as a timeout, and a write may already be applied by then.
         /// </summary>
         [Fact]
         public void LostSession_TimedOutWritesAreReportedNotResent()
