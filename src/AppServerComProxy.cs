@@ -352,10 +352,10 @@ namespace AppServerClient
             try
             {
                 g_data_in = p_data_in;
-                object[] objectpdata_inl = (object[])p_data_in;
-                object[] objectCODEpdata_out;
-                int err = com.ProgramLogin(objectpdata_inl, out objectCODEpdata_out, out p_txtError);
-                p_data_out = objectCODEpdata_out;
+                object[] _p_data_in = (object[])p_data_in;
+                object[] _p_data_out;
+                int err = com.ProgramLogin(_p_data_in, out _p_data_out, out p_txtError);
+                p_data_out = _p_data_out;
                 return err;
             }
             catch (FaultException ex)
@@ -399,9 +399,9 @@ namespace AppServerClient
             }
             try
             {
-                object[] objectCODEpDataOUT;
-                int err = com.Generic(_pDataIN, out objectCODEpDataOUT);
-                pDataOUT = objectCODEpDataOUT;
+                object[] _pDataOUT;
+                int err = com.Generic(_pDataIN, out _pDataOUT);
+                pDataOUT = _pDataOUT;
                 return err;
             }
             catch (FaultException ex)
@@ -481,9 +481,9 @@ namespace AppServerClient
             try
             {
                 object[] _pDataIN = (object[])pArrPrograma;
-                object[] objectCODEpDataOUT;
-                com.BuscarPathProgramaArreglo(_pDataIN, pStParams, pStTipUsua, pStCodUsua, out objectCODEpDataOUT);
-                pDataOUT = objectCODEpDataOUT;
+                object[] _pDataOUT;
+                com.BuscarPathProgramaArreglo(_pDataIN, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                pDataOUT = _pDataOUT;
             }
             catch (FaultException ex)
             {
@@ -562,10 +562,10 @@ namespace AppServerClient
         {
             try
             {
-                object[] objectCODEpDataIN = (object[])pDataIN;
-                object[] objectCODEpDataOUT;
-                int err=com.EjecutarSQL(objectCODEpDataIN, out objectCODEpDataOUT, out pStError);
-                pDataOUT = objectCODEpDataOUT;
+                object[] _pDataIN = (object[])pDataIN;
+                object[] _pDataOUT;
+                int err=com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                pDataOUT = _pDataOUT;
                 return err;
             }
             catch (FaultException ex)
@@ -575,10 +575,10 @@ namespace AppServerClient
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object[] objectCODEpDataIN = (object[])pDataIN;
-                object[] objectCODEpDataOUT;
-                int err = com.EjecutarSQL(objectCODEpDataIN, out objectCODEpDataOUT, out pStError);
-                pDataOUT = objectCODEpDataOUT;
+                object[] _pDataIN = (object[])pDataIN;
+                object[] _pDataOUT;
+                int err = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                pDataOUT = _pDataOUT;
                 return err;
             }
             catch (TimeoutException ex)
