@@ -204,8 +204,7 @@ namespace AppServerClient
             }
             try
             {
-                object rs = com.AS_DataRequest(ProviderName, parameters);
-                return rs;
+                return com.AS_DataRequest(ProviderName, parameters);
             }
             catch (FaultException ex)
             {
@@ -214,8 +213,7 @@ namespace AppServerClient
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object rs = com.AS_DataRequest(ProviderName, parameters);
-                return rs;
+                return com.AS_DataRequest(ProviderName, parameters);
             }
             catch (TimeoutException ex)
             {
@@ -235,8 +233,7 @@ namespace AppServerClient
         {
             try
             {
-                object rs=com.AS_GetProviderNames();
-                return rs;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -245,8 +242,7 @@ namespace AppServerClient
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object rs = com.AS_GetProviderNames();
-                return rs;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -262,8 +258,7 @@ namespace AppServerClient
         {
             try
             {
-                object rs=com.AS_GetParams(ProviderName, ref OwnerData);
-                return rs;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -272,8 +267,7 @@ namespace AppServerClient
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object rs = com.AS_GetParams(ProviderName, ref OwnerData);
-                return rs;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -289,8 +283,7 @@ namespace AppServerClient
         {
             try
             {
-                object rs = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return rs;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -299,8 +292,7 @@ namespace AppServerClient
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object rs = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return rs;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -430,8 +422,7 @@ namespace AppServerClient
         {
             try
             {
-                DateTime obFecha = com.BuscarFechaServidor();
-                return obFecha;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -507,8 +498,7 @@ namespace AppServerClient
             try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                int err = com.GenerarRMT(_pDataIN);
-                return err;
+                return com.GenerarRMT(_pDataIN);
             }
             catch (FaultException ex)
             {
